@@ -6,7 +6,6 @@ using TaleWorlds.Core;
 using TaleWorlds.Localization;
 using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
-using TaleWorlds.SaveSystem;
 
 namespace UsefullCompanions.Dialogues
 {

@@ -1,4 +1,3 @@
-using Helpers;
 using NoHarmony2;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using TaleWorlds.Core;
 using TaleWorlds.Localization;
 using TaleWorlds.Library;
 using TaleWorlds.CampaignSystem.SandBox.CampaignBehaviors;
-using Helpers;
 
 namespace UsefullCompanions.Dialogues
 {
