@@ -6,7 +6,7 @@ namespace UsefullCompanions.Behaviors
 {
     class UCGarrisonTroops : TaleWorlds.CampaignSystem.SandBox.CampaignBehaviors.GarrisonTroopsCampaignBehavior
     {
-        public void OnSettlementEntered(MobileParty mobileParty, Settlement settlement, Hero hero)
+        public override void OnSettlementEntered(MobileParty mobileParty, Settlement settlement, Hero hero)
         {
             bool clanSetting = (bool)NHLoader.instance.configMod["remove_auto_give_troops"].Item1;
             // Skips the base garrison donation before the game has started, for parties without a
