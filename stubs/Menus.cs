@@ -35,6 +35,8 @@ namespace TaleWorlds.CampaignSystem.GameMenus
         public OnConditionDelegate Condition { get; }
         public OnConsequenceDelegate Consequence { get; }
         public bool IsLeave { get; }
+        /// <summary>The text as shown, its variables filled.</summary>
+        public override string ToString() => new TextObject(Text).ToString();
     }
 
     public class GameMenu

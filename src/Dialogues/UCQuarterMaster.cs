@@ -188,9 +188,7 @@ namespace UsefullCompanions.Dialogues
                 //sensibilize only one time
                 if (sensibilizeMsg) break;
                 ushort alreadyIn = 0;
-                // Item2 of the order tuple is the price, not the quantity, so this value is the
-                // unit price.
-                if (itemToBuy.ContainsKey(t.Item1)) alreadyIn = itemToBuy[t.Item1].Item2;
+                if (itemToBuy.ContainsKey(t.Item1)) alreadyIn = itemToBuy[t.Item1].Item1;
 
                 //don't buy more than 90% of daily need
                 int attempBuy = Math.Min(foodToBuy, t.Item2 - alreadyIn);
@@ -203,7 +201,7 @@ namespace UsefullCompanions.Dialogues
                 }
 
                 //Don't buy more than 90% of daily need per good
-                if (itemToBuy.ContainsKey(t.Item1)) alreadyIn = itemToBuy[t.Item1].Item2;
+                if (itemToBuy.ContainsKey(t.Item1)) alreadyIn = itemToBuy[t.Item1].Item1;
                 else alreadyIn = 0;
                 if (attempBuy > t.Item2 - alreadyIn) attempBuy = t.Item2 - alreadyIn;
                 if (attempBuy * t.Item1.Weight > carryCapTot)
@@ -226,7 +224,7 @@ namespace UsefullCompanions.Dialogues
                 {
                     if (itemToBuy.ContainsKey(t.Item1))
                     {
-                        ushort alreadyInP = itemToBuy[t.Item1].Item2;
+                        ushort alreadyInP = itemToBuy[t.Item1].Item1;
                         itemToBuy.Remove(t.Item1);
                         itemToBuy.Add(t.Item1, new Tuple<ushort, ushort>((ushort)(attempBuy + alreadyInP), t.Item3));
                     }
