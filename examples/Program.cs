@@ -41,6 +41,7 @@ Hero Companion(string name, params (SkillObject, int)[] skills)
 {
     var h = NewHero(name, null, 8, skills);
     AddCompanionAction.Apply(playerClan, h);
+    h.HasMet = true;
     mainParty.AddElementToMemberRoster(h.CharacterObject, 1);
     return h;
 }
@@ -71,6 +72,7 @@ militia.AddElementToMemberRoster(recruit, 40);
 town.MilitiaPartyComponent = new PartyComponent(militia);
 town.Town.Governor = NewHero("Governor", null, 10, (DefaultSkills.Steward, 50));
 AddCompanionAction.Apply(playerClan, town.Town.Governor);
+town.Town.Governor.HasMet = true;
 EnterSettlementAction.ApplyForCharacterOnly(town.Town.Governor, town);
 var village = new Settlement("Village", empire);
 new Village(village, town) { Gold = 2000 };

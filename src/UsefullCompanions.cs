@@ -61,6 +61,8 @@ namespace UsefullCompanions
 
             AddBehavior<UCMainBehavior>();
             AddBehavior<UCRewards>();
+            AddBehavior<UCAIBehavior>();
+            AddBehavior<Fixes>();
             if (dialogues)
                 AddBehavior<UCDialogues>();
 

@@ -12,7 +12,7 @@ namespace UsefullCompanions.Tests
         {
             var world = new World().Start();
             Assert.Equal(new[] { "UCDisguiseDetectionModel", "UCInventoryCapacityModel", "UCPartySizeLimitModel" }, World.Names(world.Campaign.Starter.Models)[..3]);
-            Assert.Equal(new[] { "GarrisonTroopsCampaignBehavior", "CompanionGrievanceBehavior", "HeroCreationCampaignBehavior", "UCMainBehavior", "UCRewards", "UCDialogues", "UCWanderers" },
+            Assert.Equal(new[] { "GarrisonTroopsCampaignBehavior", "CompanionGrievanceBehavior", "HeroCreationCampaignBehavior", "UCMainBehavior", "UCRewards", "UCAIBehavior", "Fixes", "UCDialogues", "UCWanderers" },
                 World.Names(world.Campaign.Starter.CampaignBehaviors));
 
             world = new World().Start("UC_party_size_model=false", "remove_auto_give_troops=true", "disable_companion_complains = True");

@@ -52,6 +52,7 @@ namespace UsefullCompanions.Tests
         {
             Hero hero = NewHero(name, null, skills);
             AddCompanionAction.Apply(clan, hero);
+            hero.HasMet = clan == PlayerClan;
             party?.AddElementToMemberRoster(hero.CharacterObject, 1);
             return hero;
         }
