@@ -133,7 +133,6 @@ namespace TaleWorlds.CampaignSystem
         public static CampaignTime Days(float days) => new CampaignTime(days * 24.0);
         public static CampaignTime DaysFromNow(float days) => new CampaignTime(Now.hours + days * 24.0);
         public double ToHours => hours;
-        public double ToDays => hours / 24.0;
         public static bool operator >(CampaignTime a, CampaignTime b) => a.hours > b.hours;
         public static bool operator <(CampaignTime a, CampaignTime b) => a.hours < b.hours;
     }
@@ -321,7 +320,6 @@ namespace TaleWorlds.CampaignSystem
         public List<CampaignBehaviorBase> CampaignBehaviors { get; } = new List<CampaignBehaviorBase>();
         public List<ConversationSentence> Sentences { get; } = new List<ConversationSentence>();
 
-        public void AddModel(GameModel model) => Models.Add(model);
         public void AddBehavior(CampaignBehaviorBase behavior) => CampaignBehaviors.Add(behavior);
 
         public ConversationSentence AddPlayerLine(string id, string inputToken, string outputToken, string text, ConversationSentence.OnConditionDelegate conditionDelegate,
