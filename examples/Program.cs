@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
 using TaleWorlds.CampaignSystem.GameMenus;
@@ -153,7 +152,6 @@ for (int day = 1; day <= 7; day++)
     }
     campaign.PassDay();
 }
-for (int i = 0; i < 100 && Wanderers() == 1; i++) Thread.Sleep(20); // the weekly wanderer creation runs on a task
 
 Console.WriteLine("After 7 days:");
 Figures();

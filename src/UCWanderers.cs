@@ -117,7 +117,7 @@ namespace UsefullCompanions
 
             // Town order is shuffled, so with fewer spawns than empty towns the chosen towns vary
             // from week to week.
-            Task t1 = Task.Run(() => UCCreateWanderersTask(Tlist, delta));
+            Task t1 = UCCreateWanderersTask(Tlist, delta);
 
             WandererManagementTask(htomove, stospawn);
 

@@ -62,14 +62,12 @@ namespace UsefullCompanions
 
         void WeeklyTickEvent()
         {
-            // Runs on a worker thread and returns at once, so the work can still be running when
-            // the next event fires.
-            Task.Run(() => WandererManagement());
+            WandererManagement();
         }
 
         void OnDailyTick()
         {
-            Task.Run(() => DailyXP());
+            DailyXP();
         }
 
         private void DailyTickParty(MobileParty mobileParty)

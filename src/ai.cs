@@ -25,9 +25,7 @@ namespace UsefullCompanions
 
 		private void Onload(CampaignGameStarter cGame)
 		{
-			// HeroFix runs on a thread-pool task rather than inside the load event itself, and the
-			// event returns without waiting for it.
-			Task.Run(() => HeroFix());
+			HeroFix();
 		}
 
 		private Task HeroFix()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
 using TaleWorlds.Core;
@@ -12,12 +11,6 @@ namespace UsefullCompanions.Tests
 {
     public class WandererAndAiTests
     {
-        private static bool WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 250 && !done(); i++) Thread.Sleep(20);
-            return done();
-        }
-
         private static Hero Wanderer(World w, string name, Settlement town, params (SkillObject, int)[] skills)
         {
             Hero hero = w.NewHero(name, null, skills);
@@ -43,10 +36,10 @@ namespace UsefullCompanions.Tests
             MBObjectManager.Instance.RegisterObject(modifier);
             w.Start("wanderers_min_spawn=2");
             var created = new List<Hero>();
-            CampaignEvents.HeroCreated.AddNonSerializedListener(this, (hero, natural) => { lock (created) created.Add(hero); });
+            CampaignEvents.HeroCreated.AddNonSerializedListener(this, (hero, natural) => created.Add(hero));
 
-            PassWeek(w);
-            Assert.True(WaitFor(() => { lock (created) return created.Count == 2; }));
+            PassWeek(w);                                      // on the game's thread: done when the tick ends
+            Assert.Equal(2, created.Count);
             Assert.Equal(new[] { "Town", "Town 2" }, created.Select(h => h.CurrentSettlement.ToString()).OrderBy(n => n));
             Assert.All(created, h =>
             {
@@ -67,7 +60,6 @@ namespace UsefullCompanions.Tests
             for (int i = 0; i < 6; i++) Wanderer(w, "Wanderer " + i, w.Town);
             w.Start("wanderers_min_spawn=6");                 // the minimum is reached: none created
             PassWeek(w);
-            Thread.Sleep(200);
             Assert.Equal(6, Hero.All.Count(h => h.IsWanderer));
             Assert.Empty(town2.HeroesWithoutParty);
 
@@ -172,7 +164,8 @@ namespace UsefullCompanions.Tests
             met.HasMet = true;
             w.Start();
             w.Campaign.Load(w.Modules, w.Campaign.Save());
-            Assert.True(WaitFor(() => !Hero.All.Contains(stranger) && !Hero.All.Contains(empty)));
+            Assert.DoesNotContain(stranger, Hero.All);         // on the game's thread: done when the load ends
+            Assert.DoesNotContain(empty, Hero.All);
             Assert.Null(stranger.Clan);
             Assert.Contains(skilled, Hero.All);
             Assert.Contains(met, Hero.All);
