@@ -191,7 +191,7 @@ namespace UsefullCompanions
 				}
 				//是医生并且领袖没有医生时，概率选设置
 				int m = h.GetSkillValue(DefaultSkills.Medicine);
-				if (party.Surgeon == null && m > 25 && m > party.LeaderHero.GetSkillValue(DefaultSkills.Medicine) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Medicine) + 25)
+				if (recruitRole == PerkRole.None && party.Surgeon == null && m > 25 && m > party.LeaderHero.GetSkillValue(DefaultSkills.Medicine) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Medicine) + 25)
 				{
 					AddCompanionAction.Apply(clan, h);
 					party.Surgeon = h;
@@ -199,7 +199,7 @@ namespace UsefullCompanions
 				}
 				//是总管并且领袖没有总管时，概率选择设置
 				int w = h.GetSkillValue(DefaultSkills.Steward);
-				if (party.Quartermaster == null && w > 25 && w > party.LeaderHero.GetSkillValue(DefaultSkills.Steward) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Steward) + 25)
+				if (recruitRole == PerkRole.None && party.Quartermaster == null && w > 25 && w > party.LeaderHero.GetSkillValue(DefaultSkills.Steward) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Steward) + 25)
 				{
 					AddCompanionAction.Apply(clan, h);
 					party.Quartermaster = h;
@@ -207,15 +207,15 @@ namespace UsefullCompanions
 				}
 				//是工匠并且领袖没有工匠时，概率选设置
 				int e = h.GetSkillValue(DefaultSkills.Engineering);
-				if (party.Engineer == null && e > 25 && e > party.LeaderHero.GetSkillValue(DefaultSkills.Engineering) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Engineering) + 25)
+				if (recruitRole == PerkRole.None && party.Engineer == null && e > 25 && e > party.LeaderHero.GetSkillValue(DefaultSkills.Engineering) && MBRandom.RandomFloatRanged(100) > party.LeaderHero.GetSkillValue(DefaultSkills.Engineering) + 25)
 				{
 					AddCompanionAction.Apply(clan, h);
 					party.Engineer = h;
 					recruitRole = PerkRole.Engineer;
 				}
-				// recruitRole is set at most once, because the break below ends the search after
-				// the first recruit. So a lord recruits no more than one hero per settlement
-				// visit.
+				// recruitRole is set at most once: a hero who takes one role is not tried for the
+				// others, and the break below ends the search after the first recruit. So a lord
+				// recruits no more than one hero per settlement visit.
 				if (recruitRole != PerkRole.None)
 				{
 					//添加到AI管理表
@@ -226,9 +226,9 @@ namespace UsefullCompanions
 						weap = new ItemObject.ItemTypeEnum[4]
 					};
 					UCHeroPlanner ucHeroPlanner2 = RefreshTemplate(h, uhp);
-					AICompanions.Add(h, ucHeroPlanner2);
+					AICompanions[h] = ucHeroPlanner2;
 					//添加到角色管理表
-					AI_Companions_Roles.Add(h, (party.LeaderHero, recruitRole));
+					AI_Companions_Roles[h] = (party.LeaderHero, recruitRole);
 					break;
 				}
 			}
@@ -263,9 +263,9 @@ namespace UsefullCompanions
 		{
 			foreach (Hero h in Clan.All.Where(c => !c.Leader.IsHumanPlayerCharacter).SelectMany(c => c.Companions))
 			{
-				// Only companions outside any party are handled; those already in a party keep
-				// their place.
-				if (h.PartyBelongedTo != null) continue;
+				// Only companions outside any party and not held prisoner are handled; those
+				// already in a party keep their place.
+				if (h.PartyBelongedTo != null || h.IsPrisoner) continue;
 				//首次加入的角色，先检查角色表；
 				//没有的话，刷新角色
 				if (!AI_Companions_Roles.ContainsKey(h))

@@ -66,6 +66,7 @@ namespace TaleWorlds.CampaignSystem
         public bool IsDead => HeroState == CharacterStates.Dead;
         public bool CanBeCompanion => IsWanderer && Clan == null && !IsDead;
         public bool HasMet { get; set; }
+        public bool IsPrisoner { get; internal set; }
 
         public void AddSkillXp(SkillObject skill, float xp)
         {

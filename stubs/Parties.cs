@@ -62,7 +62,7 @@ namespace TaleWorlds.CampaignSystem
             MobileParty = mobileParty;
             Settlement = settlement;
             MemberRoster = new TroopRoster(mobileParty);
-            PrisonRoster = new TroopRoster(null);
+            PrisonRoster = new TroopRoster(null, isPrisonRoster: true);
         }
 
         public bool IsMobile => MobileParty != null;
@@ -104,8 +104,9 @@ namespace TaleWorlds.CampaignSystem
         private class Stack { public CharacterObject Character; public int Number, Wounded, Xp; }
         private readonly List<Stack> stacks = new List<Stack>();
         private readonly MobileParty owner;
+        private readonly bool isPrisonRoster;
 
-        internal TroopRoster(MobileParty owner) { this.owner = owner; }
+        internal TroopRoster(MobileParty owner, bool isPrisonRoster = false) { this.owner = owner; this.isPrisonRoster = isPrisonRoster; }
 
         public int Count => stacks.Count;
         public int TotalManCount => stacks.Sum(s => s.Number);
@@ -127,6 +128,8 @@ namespace TaleWorlds.CampaignSystem
             if (stack.Number <= 0) stacks.Remove(stack);
             if (troop.IsHero && owner != null)
                 troop.HeroObject.PartyBelongedTo = stack.Number > 0 ? owner : null;
+            if (troop.IsHero && isPrisonRoster)
+                troop.HeroObject.IsPrisoner = stack.Number > 0;
         }
 
         public void RemoveTroop(CharacterObject troop, int numberToRemove = 1) => AddToCounts(troop, -numberToRemove);

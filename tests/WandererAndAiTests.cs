@@ -151,6 +151,19 @@ namespace UsefullCompanions.Tests
             sword.Difficulty = 50;
             Visit(party, w.Town);
             Assert.Equal("club", ana.BattleEquipment[0].Item.StringId);
+
+            (w, party, ana, _) = AiWorld();                    // a captured companion is not taken back while a prisoner
+            Visit(party, w.Town);
+            party.MemberRoster.RemoveTroop(ana.CharacterObject);
+            party.Scout = null;
+            var captors = new MobileParty("Captors");
+            captors.PrisonRoster.AddToCounts(ana.CharacterObject, 1);
+            w.Campaign.PassDay();
+            Assert.Null(ana.PartyBelongedTo);
+            captors.PrisonRoster.RemoveTroop(ana.CharacterObject);
+            ana.Clan = null;                                   // released, she is a wanderer again, and recruited again
+            Visit(party, w.Town);
+            Assert.Equal((w.AiClan, party, ana), (ana.CompanionOf, ana.PartyBelongedTo, party.Scout));
         }
 
         [Fact]
