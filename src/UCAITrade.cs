@@ -37,12 +37,12 @@ namespace UsefullCompanions
         #region UsefullCompanions Auto Templatage
 
         /// <summary>
-        /// Seeds each weapon slot with the current item's score so that only better items replace
-        /// it; a slot whose item type differs from the plan stays at score 0.
+        /// Seeds each slot with the current item's score so that only better items replace it; a
+        /// weapon slot whose item type differs from the plan stays at score 0.
         /// </summary>
         public void InitShopingList(Hero h, UCAIBehavior.UCHeroPlanner hp)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < shopingList.Length; i++)
             {
                 if (i == 4 || h.BattleEquipment[i].Item is null)
                     continue;
@@ -51,7 +51,7 @@ namespace UsefullCompanions
                     continue;
                 
                 shopingList[i].Item1 = h.BattleEquipment[i];
-                shopingList[i].Item2 = ItemScore(h.BattleEquipment[i], h,hp);
+                shopingList[i].Item2 = ItemScore(h.BattleEquipment[i], h,hp, ItemSlot(h.BattleEquipment[i].Item.ItemType, hp).Item2);
             }
         }
 

@@ -114,17 +114,21 @@ namespace UsefullCompanions.Tests
         public void Caravan_hiring_rules()
         {
             var (w, caravan) = CaravanWorld(15);
+            var farTown = new Settlement("Far town", new CultureObject("vlandia"));
+            new Town(farTown);
+            EnterSettlementAction.ApplyForParty(caravan, farTown);                  // no mercenary of its culture: none hired
+            Assert.Equal(15, caravan.Party.NumberOfRegularMembers);
             EnterSettlementAction.ApplyForParty(caravan, w.Town);                   // 15 of 21: one hire
             Assert.Equal(16, caravan.Party.NumberOfRegularMembers);
             caravan.MemberRoster.AddToCounts(caravan.MemberRoster.GetCharacterAtIndex(1), 4);
             EnterSettlementAction.ApplyForParty(caravan, w.Town);                   // 20 of 21: one place short
             Assert.Equal(20, caravan.Party.NumberOfRegularMembers);
-            Assert.Equal(20, caravan.LeaderHero.GetSkillXp(DefaultSkills.Trade));
+            Assert.Equal(30, caravan.LeaderHero.GetSkillXp(DefaultSkills.Trade));
 
             var village = new Settlement("Village", w.Culture);
             new Village(village, w.Town);
             EnterSettlementAction.ApplyForParty(caravan, village);
-            Assert.Equal(20, caravan.LeaderHero.GetSkillXp(DefaultSkills.Trade));
+            Assert.Equal(30, caravan.LeaderHero.GetSkillXp(DefaultSkills.Trade));
         }
 
         [Fact]

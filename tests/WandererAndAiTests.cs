@@ -152,6 +152,13 @@ namespace UsefullCompanions.Tests
             Visit(party, w.Town);
             Assert.Equal("club", ana.BattleEquipment[0].Item.StringId);
 
+            (w, party, ana, _) = AiWorld();                    // her better armour is kept: a weaker one on sale does not replace it
+            var mail = new ItemObject("mail", ItemObject.ItemTypeEnum.BodyArmor, 1000, 12f) { Tierf = 4, Culture = w.Culture, ArmorComponent = new ArmorComponent() };
+            ana.BattleEquipment[6] = new EquipmentElement(mail);
+            w.Town.ItemRoster.Add(new ItemRosterElement(new ItemObject("tunic", ItemObject.ItemTypeEnum.BodyArmor, 100, 2f) { Tierf = 1, Culture = w.Culture, ArmorComponent = new ArmorComponent() }, 1));
+            Visit(party, w.Town);
+            Assert.Equal(mail, ana.BattleEquipment[6].Item);
+
             (w, party, ana, _) = AiWorld();                    // a captured companion is not taken back while a prisoner
             Visit(party, w.Town);
             party.MemberRoster.RemoveTroop(ana.CharacterObject);

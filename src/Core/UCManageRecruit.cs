@@ -31,7 +31,7 @@ namespace UsefullCompanions.Core
             // 6.
             int tiermax = mercTierMin + leaderScore / 25;
             // If no mercenary matches the culture and tier, GetRandomElement has an empty list to
-            // pick from.
+            // pick from and returns null.
             return mercList.Where(m => m.Culture == culture && m.Tier <= tiermax).ToList().GetRandomElement();
         }
 
@@ -48,6 +48,7 @@ namespace UsefullCompanions.Core
                 int mergcount = 1;
                 if (party.Party.NumberOfRegularMembers < party.Party.PartySizeLimit / 2) mergcount = 5;
                 CharacterObject mercenary = GetMercenary(settlement.Culture, party.LeaderHero.GetSkillValue(DefaultSkills.Leadership));
+                if (mercenary == null) return;
                 party.AddElementToMemberRoster(mercenary, mergcount);
                 party.LeaderHero.AddSkillXp(DefaultSkills.Leadership, (mercenary.Tier * 2 * mergcount));
                 party.LeaderHero.AddSkillXp(DefaultSkills.Tactics, (mercenary.Tier * 2 * mergcount));
