@@ -145,10 +145,8 @@ namespace UsefullCompanions.Dialogues
         }
         public void Private_tournament_on_consequence(MenuCallbackArgs args)
         {
-            // The instance that is prepared and joined is a different object from the one passed
-            // to the tournament manager.
             TournamentGame pt = new Tournaments.UCPrivateTournamentGame(Settlement.CurrentSettlement.Town);
-            Campaign.Current.TournamentManager.AddTournament(new Tournaments.UCPrivateTournamentGame(Settlement.CurrentSettlement.Town));
+            Campaign.Current.TournamentManager.AddTournament(pt);
             // The menu switches to the town before the tournament is prepared and joined.
             GameMenu.SwitchToMenu("town");
             pt.PrepareForTournamentGame(true);

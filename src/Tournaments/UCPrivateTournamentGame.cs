@@ -26,7 +26,7 @@ namespace UsefullCompanions.Tournaments
         {
             // Towns use the arena scene for their wall level; other settlements use level 1.
             int sceneLevels = settlement.IsTown ? settlement.GetComponent<Town>().GetWallLevel() : 1;
-            SandBoxManager.Instance.SandBoxMissionManager.OpenTournamentFightMission(LocationComplex.Current.GetScene("arena", sceneLevels), this, settlement, settlement.Culture, true);
+            SandBoxManager.Instance.SandBoxMissionManager.OpenTournamentFightMission(LocationComplex.Current.GetScene("arena", sceneLevels), this, settlement, settlement.Culture, isPlayerParticipating);
         }
 
 
