@@ -21,7 +21,6 @@ namespace TaleWorlds.CampaignSystem
     public class Campaign
     {
         public static Campaign Current { get; private set; }
-        private readonly object sync = new object();
         internal readonly List<Hero> heroes = new List<Hero>();
         internal readonly List<Clan> clans = new List<Clan>();
         internal readonly List<MobileParty> parties = new List<MobileParty>();
@@ -47,7 +46,7 @@ namespace TaleWorlds.CampaignSystem
         public CampaignTime Now { get; private set; }
         public TournamentManager TournamentManager { get; } = new TournamentManager();
         public QuestManager QuestManager { get; } = new QuestManager();
-        public IEnumerable<Settlement> Settlements => Snapshot(settlements);
+        public IEnumerable<Settlement> Settlements => settlements.ToList();
 
         /// <summary>New game: the start sequence, then OnNewGameCreated and OnSessionLaunched.</summary>
         public void Start(IEnumerable<MBSubModuleBase> modules) => Launch(modules, null);
@@ -57,7 +56,7 @@ namespace TaleWorlds.CampaignSystem
 
         private void Launch(IEnumerable<MBSubModuleBase> modules, DataStore save)
         {
-            lock (sync) events.Clear();
+            events.Clear();
             GameStarted = false;
             Starter = new CampaignGameStarter();
             foreach (MBSubModuleBase module in modules)
@@ -111,16 +110,9 @@ namespace TaleWorlds.CampaignSystem
 
         internal T Event<T>(string name) where T : new()
         {
-            lock (sync)
-            {
-                if (!events.TryGetValue(name, out object e)) events[name] = e = new T();
-                return (T)e;
-            }
+            if (!events.TryGetValue(name, out object e)) events[name] = e = new T();
+            return (T)e;
         }
-
-        internal void Add<T>(List<T> list, T item) { lock (sync) list.Add(item); }
-        internal void Remove(Hero hero) { lock (sync) heroes.Remove(hero); }
-        internal List<T> Snapshot<T>(List<T> list) { lock (sync) return list.ToList(); }
     }
 
     public struct CampaignTime
@@ -159,8 +151,8 @@ namespace TaleWorlds.CampaignSystem
     public class MbEventBase<TAction> where TAction : Delegate
     {
         private readonly List<TAction> listeners = new List<TAction>();
-        public void AddNonSerializedListener(object owner, TAction action) { lock (listeners) listeners.Add(action); }
-        protected List<TAction> Listeners() { lock (listeners) return listeners.ToList(); }
+        public void AddNonSerializedListener(object owner, TAction action) => listeners.Add(action);
+        protected List<TAction> Listeners() => listeners.ToList();
     }
 
     public class MbEvent : MbEventBase<Action>

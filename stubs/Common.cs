@@ -35,9 +35,9 @@ namespace TaleWorlds.Core
     {
         private static readonly Dictionary<string, string> variables = new Dictionary<string, string>();
 
-        public static void SetVariable(string tag, string value) { lock (variables) variables[tag] = value; }
+        public static void SetVariable(string tag, string value) => variables[tag] = value;
         public static void SetVariable(string tag, int value) => SetVariable(tag, value.ToString());
-        public static string GetVariable(string tag) { lock (variables) return variables.TryGetValue(tag, out string v) ? v : null; }
+        public static string GetVariable(string tag) => variables.TryGetValue(tag, out string v) ? v : null;
         public static TextObject FindText(string id, string variation = null) => new TextObject(variation == null ? id : id + "." + variation);
     }
 
@@ -51,17 +51,17 @@ namespace TaleWorlds.Core
 
     public static class InformationManager
     {
-        public static void DisplayMessage(InformationMessage message) { lock (Campaign.Current.messages) Campaign.Current.messages.Add(message.Information); }
+        public static void DisplayMessage(InformationMessage message) => Campaign.Current.messages.Add(message.Information);
         /// <summary>The messages shown to the player in this campaign.</summary>
-        public static IReadOnlyList<string> Messages { get { lock (Campaign.Current.messages) return Campaign.Current.messages.ToList(); } }
+        public static IReadOnlyList<string> Messages => Campaign.Current.messages.ToList();
     }
 
     public static class MBRandom
     {
         /// <summary>The source of the game's rolls.</summary>
         public static Random Random { get; set; } = new Random();
-        public static int RandomInt(int maxValue) { lock (Random) return Random.Next(maxValue); }
-        public static float RandomFloatRanged(float maxValue) { lock (Random) return (float)Random.NextDouble() * maxValue; }
+        public static int RandomInt(int maxValue) => Random.Next(maxValue);
+        public static float RandomFloatRanged(float maxValue) => (float)Random.NextDouble() * maxValue;
     }
 
     public static class CollectionExtensions

@@ -28,10 +28,10 @@ namespace TaleWorlds.CampaignSystem
             CharacterObject = character ?? new CharacterObject(name, occupation);
             CharacterObject.HeroObject = this;
             HeroDeveloper = new HeroDeveloper(this);
-            Campaign.Current.Add(Campaign.Current.heroes, this);
+            Campaign.Current.heroes.Add(this);
         }
 
-        public static IReadOnlyList<Hero> All => Campaign.Current.Snapshot(Campaign.Current.heroes);
+        public static IReadOnlyList<Hero> All => Campaign.Current.heroes.ToList();
         public static Hero MainHero { get => Campaign.Current.mainHero; set => Campaign.Current.mainHero = value; }
         public static Hero OneToOneConversationHero { get => Campaign.Current.conversationHero; set => Campaign.Current.conversationHero = value; }
 
@@ -70,13 +70,13 @@ namespace TaleWorlds.CampaignSystem
 
         public void AddSkillXp(SkillObject skill, float xp)
         {
-            lock (skillXp) skillXp[skill] = GetSkillXp(skill) + xp;
+            skillXp[skill] = GetSkillXp(skill) + xp;
         }
 
         /// <summary>The XP the hero gained in a skill.</summary>
         public float GetSkillXp(SkillObject skill)
         {
-            lock (skillXp) return skillXp.TryGetValue(skill, out float xp) ? xp : 0f;
+            return skillXp.TryGetValue(skill, out float xp) ? xp : 0f;
         }
 
         public int GetSkillValue(SkillObject skill) => skill != null && skills.TryGetValue(skill, out int value) ? value : 0;
@@ -120,10 +120,10 @@ namespace TaleWorlds.CampaignSystem
         {
             StringId = name;
             Name = new TextObject(name);
-            Campaign.Current.Add(Campaign.Current.clans, this);
+            Campaign.Current.clans.Add(this);
         }
 
-        public static IReadOnlyList<Clan> All => Campaign.Current.Snapshot(Campaign.Current.clans);
+        public static IReadOnlyList<Clan> All => Campaign.Current.clans.ToList();
         public static Clan PlayerClan => Hero.MainHero?.Clan;
         public TextObject Name { get; }
         public Hero Leader { get; set; }
@@ -155,10 +155,10 @@ namespace TaleWorlds.CampaignSystem
             Occupation = occupation;
             Culture = culture;
             Tier = tier;
-            Campaign.Current.Add(Campaign.Current.characters, this);
+            Campaign.Current.characters.Add(this);
         }
 
-        public static IEnumerable<CharacterObject> All => Campaign.Current.Snapshot(Campaign.Current.characters);
+        public static IEnumerable<CharacterObject> All => Campaign.Current.characters.ToList();
         public static IEnumerable<CharacterObject> Templates => All.Where(c => c.IsTemplate);
         public static CharacterObject PlayerCharacter => Hero.MainHero?.CharacterObject;
 
@@ -190,7 +190,7 @@ namespace TaleWorlds.CampaignSystem
         /// <summary>A new hero from a template: its occupation, culture, traits and gear, at the age given; not yet spawned.</summary>
         public static Hero CreateSpecialHero(CharacterObject template, Settlement bornSettlement, Clan faction, Clan supporterOfClan, int age)
         {
-            var character = new CharacterObject(template.StringId + "_" + System.Threading.Interlocked.Increment(ref created), template.Occupation, template.Culture, template.Tier);
+            var character = new CharacterObject(template.StringId + "_" + ++created, template.Occupation, template.Culture, template.Tier);
             foreach (var trait in template.traits) character.SetTraitLevel(trait.Key, trait.Value);
             var hero = new Hero(template.Name.ToString(), template.Occupation, character)
             {

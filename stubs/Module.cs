@@ -65,19 +65,19 @@ namespace TaleWorlds.ObjectSystem
 
         public void RegisterObject(MBObjectBase obj)
         {
-            lock (objects) objects[obj.GetType().Name + ":" + obj.StringId] = obj;
+            objects[obj.GetType().Name + ":" + obj.StringId] = obj;
         }
 
         public T GetObject<T>(string id) where T : MBObjectBase
         {
-            lock (objects) return objects.TryGetValue(typeof(T).Name + ":" + id, out var obj) ? (T)obj : null;
+            return objects.TryGetValue(typeof(T).Name + ":" + id, out var obj) ? (T)obj : null;
         }
 
         /// <summary>Forgets the object; a hero also leaves the campaign's hero list.</summary>
         public void UnregisterObject(MBObjectBase obj)
         {
-            lock (objects) objects.Remove(obj.GetType().Name + ":" + obj.StringId);
-            if (obj is TaleWorlds.CampaignSystem.Hero hero) TaleWorlds.CampaignSystem.Campaign.Current.Remove(hero);
+            objects.Remove(obj.GetType().Name + ":" + obj.StringId);
+            if (obj is TaleWorlds.CampaignSystem.Hero hero) TaleWorlds.CampaignSystem.Campaign.Current.heroes.Remove(hero);
         }
     }
 }

@@ -14,14 +14,14 @@ namespace TaleWorlds.CampaignSystem
         {
             Name = new TextObject(name);
             Party = new PartyBase(this, null);
-            Campaign.Current.Add(Campaign.Current.parties, this);
+            Campaign.Current.parties.Add(this);
             if (leader == null) return;
             LeaderHero = leader;
             MemberRoster.AddToCounts(leader.CharacterObject, 1);
         }
 
         public static MobileParty MainParty => Hero.MainHero?.PartyBelongedTo;
-        public static IReadOnlyList<MobileParty> All => Campaign.Current.Snapshot(Campaign.Current.parties);
+        public static IReadOnlyList<MobileParty> All => Campaign.Current.parties.ToList();
 
         public TextObject Name { get; }
         public Hero LeaderHero { get; set; }
@@ -157,7 +157,7 @@ namespace TaleWorlds.CampaignSystem
             Culture = culture;
             this.isHideout = isHideout;
             Party = new PartyBase(null, this);
-            Campaign.Current.Add(Campaign.Current.settlements, this);
+            Campaign.Current.settlements.Add(this);
         }
 
         /// <summary>The settlement the player's party is in.</summary>
@@ -176,7 +176,7 @@ namespace TaleWorlds.CampaignSystem
         public PartyComponent MilitiaPartyComponent { get; set; }
         public IEnumerable<Hero> Notables => Hero.All.Where(h => h.StayingInSettlementOfNotable == this).ToList();
         public IReadOnlyList<Hero> HeroesWithoutParty => Hero.All.Where(h => h.PartyBelongedTo == null && h.stayingIn == this).ToList();
-        public IReadOnlyList<Village> BoundVillages => Campaign.Current.Snapshot(Campaign.Current.settlements).Where(s => s.Village?.Bound == this).Select(s => s.Village).ToList();
+        public IReadOnlyList<Village> BoundVillages => Campaign.Current.settlements.ToList().Where(s => s.Village?.Bound == this).Select(s => s.Village).ToList();
         public IEnumerable<MobileParty> Parties => MobileParty.All.Where(p => p.CurrentSettlement == this).ToList();
         public T GetComponent<T>() where T : class => Town as T ?? Village as T;
         public override string ToString() => Name.ToString();
@@ -204,7 +204,7 @@ namespace TaleWorlds.CampaignSystem
             settlement.Town = this;
         }
 
-        public static IEnumerable<Town> AllTowns => Campaign.Current.Snapshot(Campaign.Current.settlements).Where(s => s.IsTown).Select(s => s.Town).ToList();
+        public static IEnumerable<Town> AllTowns => Campaign.Current.settlements.ToList().Where(s => s.IsTown).Select(s => s.Town).ToList();
         public bool IsCastle { get; }
         public bool IsTown => !IsCastle;
         public int TradeTaxAccumulated { get; set; }
