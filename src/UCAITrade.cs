@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
@@ -19,7 +20,7 @@ namespace UsefullCompanions
         /// <summary>
         /// Score weight per armour slot, keyed by slot index; slot 0 is used for shields.
         /// </summary>
-        System.Collections.Generic.Dictionary<int, byte> baseWArmor = new System.Collections.Generic.Dictionary<int, byte>() { {0, 15 }, { 5, 10 }, { 6, 60 }, { 7, 5 }, { 8, 5 }, { 9, 10 }, { 11, 80 } };
+        Dictionary<int, byte> baseWArmor = new Dictionary<int, byte>() { {0, 15 }, { 5, 10 }, { 6, 60 }, { 7, 5 }, { 8, 5 }, { 9, 10 }, { 11, 80 } };
 
         (EquipmentElement, float)[] shopingList = new (EquipmentElement, float)[12];
 
@@ -215,9 +216,9 @@ namespace UsefullCompanions
                     score += item.Item.WeaponComponent.Weapons[0].WeaponLength / 20;
                 }
             }
-            if (!(item.Item.Culture != hero.Culture))
+            if (item.Item.Culture == hero.Culture)
             {
-                score *= (1 + (float)(cultureBoost / 10));
+                score *= 1 + cultureBoost / 10;
             }
             if (item.Item.ItemType == ItemObject.ItemTypeEnum.OneHandedWeapon)
             {

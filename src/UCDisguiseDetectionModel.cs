@@ -18,25 +18,21 @@ namespace UsefullCompanions
             int troopCount = 0;
             Hero effectiveScout = MobileParty.MainParty.EffectiveScout;
             PartyComponent militiaPartyComponent = settlement.MilitiaPartyComponent;
-            TroopRoster troopRoster;
             if (militiaPartyComponent != null && militiaPartyComponent.Party != null)
             {
-                troopRoster = militiaPartyComponent.Party.MemberRoster;
-                foreach (TroopRosterElement troopRosterElement in troopRoster.GetTroopRoster())
+                foreach (TroopRosterElement troopRosterElement in militiaPartyComponent.Party.MemberRoster.GetTroopRoster())
                 {
                     troopCount += troopRosterElement.Number;
-                    troopLevels += (float)(troopRosterElement.Number * troopRosterElement.Character.Level);
+                    troopLevels += troopRosterElement.Number * troopRosterElement.Character.Level;
                 }
             }
             Town town = settlement.Town;
-            bool hasGarrison = town != null && town.GarrisonParty != null;
-            if (hasGarrison)
+            if (town != null && town.GarrisonParty != null)
             {
-                troopRoster = settlement.Town.GarrisonParty.MemberRoster;
-                foreach (TroopRosterElement troopRosterElement in troopRoster.GetTroopRoster())
+                foreach (TroopRosterElement troopRosterElement in town.GarrisonParty.MemberRoster.GetTroopRoster())
                 {
                     troopCount += troopRosterElement.Number;
-                    troopLevels += (float)(troopRosterElement.Number * troopRosterElement.Character.Level);
+                    troopLevels += troopRosterElement.Number * troopRosterElement.Character.Level;
                 }
             }
             float roguerySkill = Hero.MainHero.GetSkillValue(DefaultSkills.Roguery);
@@ -48,7 +44,7 @@ namespace UsefullCompanions
             }
             // Math.Max avoids dividing by zero in a town with no troops. Example: renown 1000 and
             // an average level 20 give a penalty of 0.1 + 0.1 = 0.2.
-            float detectionPenalty = 0.0001f * Clan.PlayerClan.Renown + 0.005f * troopLevels / (float)Math.Max(1, troopCount);
+            float detectionPenalty = 0.0001f * Clan.PlayerClan.Renown + 0.005f * troopLevels / Math.Max(1, troopCount);
             if (effectiveScout != null && effectiveScout != Hero.MainHero)
             {
                 if (effectiveScout.GetPerkValue(DefaultPerks.Roguery.TwoFaced) && effectiveScout.GetSkillValue(DefaultSkills.Roguery) > 0.0)

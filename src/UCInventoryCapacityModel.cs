@@ -21,12 +21,12 @@ namespace UsefullCompanions
             // Example: Steward 200 on a caravan adds a factor of 0.1, or +10%.
             if (mobileParty.IsCaravan && mobileParty.LeaderHero != null)
             {
-                result.AddFactor((float)mobileParty.LeaderHero.GetSkillValue(DefaultSkills.Steward) / 2000f, _caravanleader);
+                result.AddFactor(mobileParty.LeaderHero.GetSkillValue(DefaultSkills.Steward) / 2000f, _caravanleader);
             }
             else if(mobileParty.EffectiveQuartermaster != null)
             {
                 // Example: Steward 250 gives a factor of 0.1.
-                result.AddFactor((float)mobileParty.EffectiveQuartermaster.GetSkillValue(DefaultSkills.Steward) / 2500f, _quartermaster);
+                result.AddFactor(mobileParty.EffectiveQuartermaster.GetSkillValue(DefaultSkills.Steward) / 2500f, _quartermaster);
             }
 
             return result;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
 using TaleWorlds.Core;
@@ -27,7 +26,7 @@ namespace UsefullCompanions
         {
             CampaignEvents.OnNewGameCreatedEvent.AddNonSerializedListener(this, UCWandererInit);
             CampaignEvents.OnGameLoadedEvent.AddNonSerializedListener(this, UCWandererInit);
-            CampaignEvents.WeeklyTickEvent.AddNonSerializedListener(this, new Action(WeeklyTickEvent));
+            CampaignEvents.WeeklyTickEvent.AddNonSerializedListener(this, WeeklyTickEvent);
         }
 
         public override void SyncData(IDataStore dataStore) { }
@@ -75,7 +74,7 @@ namespace UsefullCompanions
         private bool generatemore = true;
         private bool replacedead = true;
 
-        private async void UCWandererManagement()
+        private void UCWandererManagement()
         {
             // Example: minimum 30 and 24 counted wanderers give a delta of 6 to spawn. Dead
             // wanderers are left out of the count while replacedead is true.
@@ -117,21 +116,19 @@ namespace UsefullCompanions
 
             // Town order is shuffled, so with fewer spawns than empty towns the chosen towns vary
             // from week to week.
-            Task t1 = UCCreateWanderersTask(Tlist, delta);
+            UCCreateWanderersTask(Tlist, delta);
 
             WandererManagementTask(htomove, stospawn);
-
-            await Task.WhenAll(t1);
         }
 
         /// <summary>
         /// Creates at most delta wanderers, one per empty town, so it also stops when it runs out
         /// of towns.
         /// </summary>
-        private Task UCCreateWanderersTask(List<Town> Tlist, int delta)
+        private void UCCreateWanderersTask(List<Town> Tlist, int delta)
         {
             if (!generatemore)
-                return Task.CompletedTask;
+                return;
 
             Tlist.Shuffle();
             foreach (Town t in Tlist) //spawn novice companions
@@ -152,7 +149,6 @@ namespace UsefullCompanions
 
                 delta--;
             }
-            return Task.CompletedTask;
         }
 
         private void WandererManagementTask(List<Hero> htomove, List<Settlement> stospawn)

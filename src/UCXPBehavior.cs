@@ -1,6 +1,6 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
@@ -98,7 +98,7 @@ namespace UsefullCompanions
             t.Governor.AddSkillXp(DefaultSkills.Engineering, b.GetConstructionCost());
         }
 
-        private Task DailyXP()
+        private void DailyXP()
         {
             Town g;
             foreach (Hero h in Hero.All.Where(l => l.GovernorOf != null))
@@ -121,7 +121,6 @@ namespace UsefullCompanions
                     InformationManager.DisplayMessage(new InformationMessage("Error on XP daily " + h1.GetType(), TaleWorlds.Library.Colors.Red));
                 }
             }
-            return Task.CompletedTask;
         }
         #endregion
 
@@ -130,11 +129,11 @@ namespace UsefullCompanions
         /// Keeps three companion candidates per town and collects the rest as surplus; towns left
         /// with one or none receive surplus wanderers.
         /// </summary>
-        private Task WandererManagement()
+        private void WandererManagement()
         {
             int nbCompanion = 0;
-            System.Collections.Generic.List<Hero> wandererList = new System.Collections.Generic.List<Hero>();
-            System.Collections.Generic.List<Settlement> townList = new System.Collections.Generic.List<Settlement>();
+            List<Hero> wandererList = new List<Hero>();
+            List<Settlement> townList = new List<Settlement>();
             foreach (Settlement t in Campaign.Current.Settlements)
             {
                 if (t.IsTown)
@@ -166,7 +165,6 @@ namespace UsefullCompanions
                 EnterSettlementAction.ApplyForCharacterOnly(wandererList[0], townList[i]);
                 wandererList.RemoveAt(0);
             }
-            return Task.CompletedTask;
         }
         #endregion
     }

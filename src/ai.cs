@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Actions;
 using TaleWorlds.CampaignSystem.SkillEffect;
@@ -28,7 +27,7 @@ namespace UsefullCompanions
 			HeroFix();
 		}
 
-		private Task HeroFix()
+		private void HeroFix()
 		{
 			//遍历所有英雄
 			for (int i = Hero.All.Count - 1; i >= 0; i--)
@@ -50,7 +49,6 @@ namespace UsefullCompanions
 					Game.Current.ObjectManager.UnregisterObject(temp);
 				}
 			}
-			return Task.CompletedTask;
 		}
 	}
 	internal class UCAIBehavior : CampaignBehaviorBase
@@ -79,13 +77,7 @@ namespace UsefullCompanions
 										select hero);
 			foreach (Hero h in heroes)
 			{
-				if (h.IsWanderer)
-				{
-				}
-				else
-				{
-					continue;
-				}
+				if (!h.IsWanderer) continue;
 				// UpdateTime of CampaignTime.Zero is never later than now, so RefreshTemplate
 				// always builds a plan for a new entry.
 				UCHeroPlanner uhp = new UCHeroPlanner
@@ -93,8 +85,7 @@ namespace UsefullCompanions
 					UpdateTime = CampaignTime.Zero,
 					weap = new ItemObject.ItemTypeEnum[4]
 				};
-				UCHeroPlanner ucHeroPlanner2 = RefreshTemplate(h, uhp);
-				AICompanions.Add(h, ucHeroPlanner2);
+				AICompanions.Add(h, RefreshTemplate(h, uhp));
 			}
 			// A null value here means the save held no role table; roles are then rebuilt from the
 			// current parties and skills.
@@ -225,8 +216,7 @@ namespace UsefullCompanions
 						UpdateTime = CampaignTime.Zero,
 						weap = new ItemObject.ItemTypeEnum[4]
 					};
-					UCHeroPlanner ucHeroPlanner2 = RefreshTemplate(h, uhp);
-					AICompanions[h] = ucHeroPlanner2;
+					AICompanions[h] = RefreshTemplate(h, uhp);
 					//添加到角色管理表
 					AI_Companions_Roles[h] = (party.LeaderHero, recruitRole);
 					break;

@@ -134,7 +134,7 @@ namespace UsefullCompanions.Dialogues
             Hero hero = Hero.OneToOneConversationHero;
             // Only a player clan hero leading its own party qualifies; caravans, militia and
             // villager parties are left out.
-            if (hero != null && hero.Clan == Clan.PlayerClan && hero.PartyBelongedTo != null && hero.PartyBelongedTo != null && hero.PartyBelongedTo.LeaderHero == hero && !hero.PartyBelongedTo.IsCaravan && !hero.PartyBelongedTo.IsMilitia && !hero.PartyBelongedTo.IsVillager)
+            if (hero != null && hero.Clan == Clan.PlayerClan && hero.PartyBelongedTo != null && hero.PartyBelongedTo.LeaderHero == hero && !hero.PartyBelongedTo.IsCaravan && !hero.PartyBelongedTo.IsMilitia && !hero.PartyBelongedTo.IsVillager)
             {
                 return true;
             }

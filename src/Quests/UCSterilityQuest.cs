@@ -99,8 +99,7 @@ namespace UsefullCompanions.Quests
             {
                 get
                 {
-                    TextObject variable = new TextObject("You still do not have offspring, maybe you should ask {HERO.LINK} about the issue.");
-                    return variable;
+                    return new TextObject("You still do not have offspring, maybe you should ask {HERO.LINK} about the issue.");
                 }
             }
 
