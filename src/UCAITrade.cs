@@ -20,7 +20,7 @@ namespace UsefullCompanions
         /// <summary>
         /// Score weight per armour slot, keyed by slot index; slot 0 is used for shields.
         /// </summary>
-        Dictionary<int, byte> baseWArmor = new Dictionary<int, byte>() { {0, 15 }, { 5, 10 }, { 6, 60 }, { 7, 5 }, { 8, 5 }, { 9, 10 }, { 11, 80 } };
+        Dictionary<int, byte> slotWeights = new Dictionary<int, byte>() { {0, 15 }, { 5, 10 }, { 6, 60 }, { 7, 5 }, { 8, 5 }, { 9, 10 }, { 11, 80 } };
 
         (EquipmentElement, float)[] shopingList = new (EquipmentElement, float)[12];
 
@@ -59,9 +59,9 @@ namespace UsefullCompanions
         public void UpgradeToTemplate(Hero h, UCAIBehavior.UCHeroPlanner hp)
         {
             InitShopingList(h, hp);
-            float s;
+            float score;
             int slotIdx = 0;
-            byte itemWeight = 0;
+            byte slotWeight = 0;
             foreach (ItemRosterElement e in itemList)
             {
                 if (e.EquipmentElement.IsEmpty)
@@ -69,16 +69,16 @@ namespace UsefullCompanions
                 // Skips items worth more than a tenth of the clan's gold.
                 if (e.EquipmentElement.ItemValue > h.CompanionOf.Gold * 0.1)
                     continue;
-                (slotIdx, itemWeight) = ItemSlot(e.EquipmentElement.Item.ItemType, hp);
+                (slotIdx, slotWeight) = ItemSlot(e.EquipmentElement.Item.ItemType, hp);
                 if (slotIdx == -1)
                 {
                     continue;
                 }
-                s = ItemScore(e.EquipmentElement, h, hp,itemWeight);
+                score = ItemScore(e.EquipmentElement, h, hp,slotWeight);
                 // Strictly greater, so on a tie the item already held or found first is kept.
-                if (s > shopingList[slotIdx].Item2)
+                if (score > shopingList[slotIdx].Item2)
                 {
-                    shopingList[slotIdx].Item2 = s;
+                    shopingList[slotIdx].Item2 = score;
                     shopingList[slotIdx].Item1 = e.EquipmentElement;
                 }
             }
@@ -144,28 +144,28 @@ namespace UsefullCompanions
                     break;
                 case ItemObject.ItemTypeEnum.LegArmor:
                     slot = 7;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 case ItemObject.ItemTypeEnum.Cape:
                     slot = 9;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 case ItemObject.ItemTypeEnum.HorseHarness:
                     slot = 11;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 case ItemObject.ItemTypeEnum.BodyArmor:
                 case ItemObject.ItemTypeEnum.ChestArmor:
                     slot = 6;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 case ItemObject.ItemTypeEnum.HandArmor:
                     slot = 8;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 case ItemObject.ItemTypeEnum.HeadArmor:
                     slot = 5;
-                    w = baseWArmor[slot];
+                    w = slotWeights[slot];
                     break;
                 // Horses keep weight 1, and their weight is never subtracted in ItemScore.
                 case ItemObject.ItemTypeEnum.Horse:
@@ -178,7 +178,7 @@ namespace UsefullCompanions
                             slot = i;
                     }
                     if (type == ItemObject.ItemTypeEnum.Shield)
-                        w = baseWArmor[0];
+                        w = slotWeights[0];
                     break;
             }
             return (slot, w);
@@ -186,7 +186,7 @@ namespace UsefullCompanions
         
         
 
-        public float ItemScore(EquipmentElement item, Hero hero, UCAIBehavior.UCHeroPlanner hp, byte iw = 1)
+        public float ItemScore(EquipmentElement item, Hero hero, UCAIBehavior.UCHeroPlanner hp, byte slotWeight = 1)
         {
             // An item the hero cannot use scores 0, which never beats a stored score.
             if (hero.GetSkillValue(item.Item.RelevantSkill) < item.Item.Difficulty)
@@ -247,7 +247,7 @@ namespace UsefullCompanions
                 // Weight is divided by the planner's armour class and the slot weight, so heavy
                 // items count less in heavily weighted slots such as body armour (60) or horse
                 // harness (80).
-                score -= item.Weight / hp.armorClass / iw;
+                score -= item.Weight / hp.armorClass / slotWeight;
             }
             return score;
         }

@@ -8,7 +8,7 @@ namespace UsefullCompanions
 {
 	class UCPartySizeLimitModel : DefaultPartySizeLimitModel
     {
-		private int leaderskillbonus = 10;
+		private int stewardPerMember = 10;
 
         public override ExplainedNumber GetPartyMemberSizeLimit(PartyBase party, bool includeDescriptions = false)
         {
@@ -17,8 +17,8 @@ namespace UsefullCompanions
 			// Only caravans get this bonus. Integer division, so Steward 95 adds 9 members.
 			if (party.IsMobile && party.MobileParty.EffectiveQuartermaster != null && party.MobileParty.IsCaravan)
 			{
-				int leaderskill = party.MobileParty.EffectiveQuartermaster.GetSkillValue(DefaultSkills.Steward);
-				result.Add(leaderskill / leaderskillbonus, new TextObject("{=UCmps001}Quartermaster's stewardship", null), null);
+				int stewardSkill = party.MobileParty.EffectiveQuartermaster.GetSkillValue(DefaultSkills.Steward);
+				result.Add(stewardSkill / stewardPerMember, new TextObject("{=UCmps001}Quartermaster's stewardship", null), null);
 			}
 			return result;
 		}

@@ -19,7 +19,7 @@ namespace UsefullCompanions
         /// Filled on new game and on load; UCWandererInit appends every time, so a second load in
         /// one session adds duplicate templates and weights them double.
         /// </summary>
-        internal List<CharacterObject> ucwanderers = new List<CharacterObject>();
+        internal List<CharacterObject> wandererTemplates = new List<CharacterObject>();
         private ushort minwanderers = 0;
 
         public override void RegisterEvents()
@@ -59,7 +59,7 @@ namespace UsefullCompanions
                     w.GetSkillValue(DefaultSkills.Steward) > 50 ||
                     w.GetSkillValue(DefaultSkills.Engineering) > 50
                    )
-                    ucwanderers.Add(w);
+                    wandererTemplates.Add(w);
             }
 
             // The config stores this value as a ushort boxed in an object, so the cast must match;
@@ -82,31 +82,31 @@ namespace UsefullCompanions
             if(generatemore && delta < 0)
                 generatemore = false;
 
-            List<Town> Tlist = new List<Town>();
-            List<Hero> htomove = new List<Hero>();
-            List<Settlement> stospawn = new List<Settlement>();
+            List<Town> townsToSpawnIn = new List<Town>();
+            List<Hero> heroesToMove = new List<Hero>();
+            List<Settlement> townsToFill = new List<Settlement>();
 
             foreach (Town t in Town.AllTowns)
             {
-                int tmpcomp = t.Settlement.HeroesWithoutParty.Where(wdr => wdr.CanBeCompanion).Count();
+                int companionCount = t.Settlement.HeroesWithoutParty.Where(wdr => wdr.CanBeCompanion).Count();
 
                 // A town with no companion is a spawn target. Once spawning is off, it falls
                 // through to the move list instead.
-                if (tmpcomp < 1 && generatemore) //no companions, spawn some
-                    Tlist.Add(t);
-                else if(tmpcomp < 2) //less than 2 companions
-                    stospawn.Add(t.Settlement);
+                if (companionCount < 1 && generatemore) //no companions, spawn some
+                    townsToSpawnIn.Add(t);
+                else if(companionCount < 2) //less than 2 companions
+                    townsToFill.Add(t.Settlement);
 
                 // Walks from the end and keeps the first five companions it meets; every companion
                 // past five is queued to move.
-                if(tmpcomp >= 5) //too much
+                if(companionCount >= 5) //too much
                 {
                     for(int wcount = 0, i = t.Settlement.HeroesWithoutParty.Count - 1; i >= 0; i--)
                     {
                         if (t.Settlement.HeroesWithoutParty[i].CanBeCompanion)
                         {
                             if (wcount >= 5)
-                                htomove.Add(t.Settlement.HeroesWithoutParty[i]);
+                                heroesToMove.Add(t.Settlement.HeroesWithoutParty[i]);
                             else
                                 wcount++;
                         }
@@ -116,27 +116,27 @@ namespace UsefullCompanions
 
             // Town order is shuffled, so with fewer spawns than empty towns the chosen towns vary
             // from week to week.
-            UCCreateWanderersTask(Tlist, delta);
+            UCCreateWanderers(townsToSpawnIn, delta);
 
-            WandererManagementTask(htomove, stospawn);
+            MoveWanderers(heroesToMove, townsToFill);
         }
 
         /// <summary>
         /// Creates at most delta wanderers, one per empty town, so it also stops when it runs out
         /// of towns.
         /// </summary>
-        private void UCCreateWanderersTask(List<Town> Tlist, int delta)
+        private void UCCreateWanderers(List<Town> townsToSpawnIn, int delta)
         {
             if (!generatemore)
                 return;
 
-            Tlist.Shuffle();
-            foreach (Town t in Tlist) //spawn novice companions
+            townsToSpawnIn.Shuffle();
+            foreach (Town t in townsToSpawnIn) //spawn novice companions
             {
                 if (delta <= 0)
                     break;
 
-                CharacterObject template = ucwanderers.GetRandomElement();
+                CharacterObject template = wandererTemplates.GetRandomElement();
                 Hero h = Utils.UCHeroManip.UCCreateNewWanderer(t.Settlement, template);
 
                 // The hero is placed and its last-seen data is set before the created event fires,
@@ -151,19 +151,19 @@ namespace UsefullCompanions
             }
         }
 
-        private void WandererManagementTask(List<Hero> htomove, List<Settlement> stospawn)
+        private void MoveWanderers(List<Hero> heroesToMove, List<Settlement> townsToFill)
         {
             // Targets are filled from the end of the list, one surplus hero each, until heroes or
             // targets run out.
-            for(int j = stospawn.Count - 1; j >= 0 && htomove.Count > 0; j--) //move some wanderers if needed
+            for(int j = townsToFill.Count - 1; j >= 0 && heroesToMove.Count > 0; j--) //move some wanderers if needed
             {
-                if (htomove[0].CurrentSettlement != null)
+                if (heroesToMove[0].CurrentSettlement != null)
                 {
-                    LeaveSettlementAction.ApplyForCharacterOnly(htomove[0]);
+                    LeaveSettlementAction.ApplyForCharacterOnly(heroesToMove[0]);
                 }
 
-                EnterSettlementAction.ApplyForCharacterOnly(htomove[0], stospawn[j]);
-                htomove.RemoveAt(0);
+                EnterSettlementAction.ApplyForCharacterOnly(heroesToMove[0], townsToFill[j]);
+                heroesToMove.RemoveAt(0);
             }
         }
     }

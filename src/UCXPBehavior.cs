@@ -100,25 +100,25 @@ namespace UsefullCompanions
 
         private void DailyXP()
         {
-            Town g;
+            Town town;
             foreach (Hero h in Hero.All.Where(l => l.GovernorOf != null))
             {
-                g = h.GovernorOf;
+                town = h.GovernorOf;
                 // An exception on one governor is shown in red and the loop moves on to the next
                 // one.
                 try
                 {
-                    if (g.IsTown)
-                        h.AddSkillXp(DefaultSkills.Trade, g.TradeTaxAccumulated / 10);
+                    if (town.IsTown)
+                        h.AddSkillXp(DefaultSkills.Trade, town.TradeTaxAccumulated / 10);
                     // A falling prosperity gives no negative experience; each bound village adds
                     // 5.
-                    h.AddSkillXp(DefaultSkills.Steward, Math.Max(g.ProsperityChange * 5, 0) + g.Settlement.BoundVillages.Count * 5);
-                    h.AddSkillXp(DefaultSkills.Leadership, g.GetNumberOfTroops() / 5);
-                    h.AddSkillXp(DefaultSkills.Charm, g.Loyalty / 2);
+                    h.AddSkillXp(DefaultSkills.Steward, Math.Max(town.ProsperityChange * 5, 0) + town.Settlement.BoundVillages.Count * 5);
+                    h.AddSkillXp(DefaultSkills.Leadership, town.GetNumberOfTroops() / 5);
+                    h.AddSkillXp(DefaultSkills.Charm, town.Loyalty / 2);
                 }
-                catch (Exception h1)
+                catch (Exception e)
                 {
-                    InformationManager.DisplayMessage(new InformationMessage("Error on XP daily " + h1.GetType(), TaleWorlds.Library.Colors.Red));
+                    InformationManager.DisplayMessage(new InformationMessage("Error on XP daily " + e.GetType(), TaleWorlds.Library.Colors.Red));
                 }
             }
         }

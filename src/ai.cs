@@ -32,21 +32,21 @@ namespace UsefullCompanions
 			//遍历所有英雄
 			for (int i = Hero.All.Count - 1; i >= 0; i--)
 			{
-				Hero temp = Hero.All[i];
+				Hero hero = Hero.All[i];
 				//如果是玩家氏族中未见过、非玩家、无血脉的英雄，则认为他难以被接触（无际遇代码）
-				if (temp.Clan != null && temp.Clan.Leader.IsHumanPlayerCharacter && !temp.HasMet && !temp.IsHumanPlayerCharacter && temp.Children.Count == 0 && temp.Mother == null && temp.Father == null)
+				if (hero.Clan != null && hero.Clan.Leader.IsHumanPlayerCharacter && !hero.HasMet && !hero.IsHumanPlayerCharacter && hero.Children.Count == 0 && hero.Mother == null && hero.Father == null)
 				{
 					//直接扬了他
-					temp.StayingInSettlementOfNotable = null;
+					hero.StayingInSettlementOfNotable = null;
 					// The hero is detached from the settlement and the clan before being
 					// unregistered, so neither still lists them afterwards.
-					temp.Clan = null;
-					Game.Current.ObjectManager.UnregisterObject(temp);
+					hero.Clan = null;
+					Game.Current.ObjectManager.UnregisterObject(hero);
 				}
 				//如果是半空的流浪者，直接扬了他
-				if (temp.IsWanderer && temp.HeroDeveloper.GetTotalSkillPoints() == 0)
+				if (hero.IsWanderer && hero.HeroDeveloper.GetTotalSkillPoints() == 0)
 				{
-					Game.Current.ObjectManager.UnregisterObject(temp);
+					Game.Current.ObjectManager.UnregisterObject(hero);
 				}
 			}
 		}
@@ -92,24 +92,24 @@ namespace UsefullCompanions
 			if (AI_Companions_Roles == null)
 			{
 				AI_Companions_Roles = new Dictionary<Hero, (Hero, PerkRole)>();
-				foreach (Hero hero2 in heroes)
+				foreach (Hero companion in heroes)
 				{
-					Fix_Roles(hero2);
+					Fix_Roles(companion);
 				}
 			}
 		}
 
 		public bool Fix_Roles(Hero h)
 		{
-			PerkRole value = PerkRole.None;
-			Hero hero = null;
+			PerkRole role = PerkRole.None;
+			Hero leader = null;
 			if (h.PartyBelongedTo != null)
 			{ 
-				hero = h.PartyBelongedTo.LeaderHero;
-				if (h.PartyBelongedTo.Surgeon == h) value = PerkRole.Surgeon;
-				if (h.PartyBelongedTo.Scout == h) value = PerkRole.Scout;
-				if (h.PartyBelongedTo.Quartermaster == h) value = PerkRole.Quartermaster;
-				if (h.PartyBelongedTo.Engineer == h) value = PerkRole.Engineer; 
+				leader = h.PartyBelongedTo.LeaderHero;
+				if (h.PartyBelongedTo.Surgeon == h) role = PerkRole.Surgeon;
+				if (h.PartyBelongedTo.Scout == h) role = PerkRole.Scout;
+				if (h.PartyBelongedTo.Quartermaster == h) role = PerkRole.Quartermaster;
+				if (h.PartyBelongedTo.Engineer == h) role = PerkRole.Engineer; 
 			}
 			else
 			{
@@ -119,41 +119,41 @@ namespace UsefullCompanions
 				int e = h.GetSkillValue(DefaultSkills.Engineering);
 				// Only commanders who have a party that still has room are considered; the first
 				// one that fits wins.
-				foreach (Hero hero2 in h.Clan.CommanderHeroes)
+				foreach (Hero commander in h.Clan.CommanderHeroes)
 				{
-					if (hero2.PartyBelongedTo == null || AIRecruitLimit(hero2.PartyBelongedTo)) continue;
+					if (commander.PartyBelongedTo == null || AIRecruitLimit(commander.PartyBelongedTo)) continue;
 					// The comparisons are strict, so a companion whose two best skills are equal
 					// gets no role here.
-					if (s > m && s > w && s > e && hero2.PartyBelongedTo.Scout == null && hero2.GetSkillValue(DefaultSkills.Scouting) < s)
+					if (s > m && s > w && s > e && commander.PartyBelongedTo.Scout == null && commander.GetSkillValue(DefaultSkills.Scouting) < s)
 					{
-						value = PerkRole.Scout;
-						hero = hero2;
+						role = PerkRole.Scout;
+						leader = commander;
 						break;
 					}
-					if (m > s && m > w && m > e && hero2.PartyBelongedTo.Surgeon == null && hero2.GetSkillValue(DefaultSkills.Medicine) < m)
+					if (m > s && m > w && m > e && commander.PartyBelongedTo.Surgeon == null && commander.GetSkillValue(DefaultSkills.Medicine) < m)
 					{
-						value = PerkRole.Surgeon;
-						hero = hero2;
+						role = PerkRole.Surgeon;
+						leader = commander;
 						break;
 					}
-					if (w > s && w > m && w > e && hero2.PartyBelongedTo.Quartermaster == null && hero2.GetSkillValue(DefaultSkills.Steward) < w)
+					if (w > s && w > m && w > e && commander.PartyBelongedTo.Quartermaster == null && commander.GetSkillValue(DefaultSkills.Steward) < w)
 					{
-						value = PerkRole.Quartermaster;
-						hero = hero2;
+						role = PerkRole.Quartermaster;
+						leader = commander;
 						break;
 					}
-					if (e > s && e > m && e > w && hero2.PartyBelongedTo.Engineer == null && hero2.GetSkillValue(DefaultSkills.Engineering) < e)
+					if (e > s && e > m && e > w && commander.PartyBelongedTo.Engineer == null && commander.GetSkillValue(DefaultSkills.Engineering) < e)
 					{
-						value = PerkRole.Engineer;
-						hero = hero2;
+						role = PerkRole.Engineer;
+						leader = commander;
 						break;
 					}
 				}
 				//无可指派的职能时，返回未指派
-				if (value == PerkRole.None) return false;
+				if (role == PerkRole.None) return false;
 			}
 			//记录职能
-			AI_Companions_Roles.Add(h, (hero, value));
+			AI_Companions_Roles.Add(h, (leader, role));
 			return true;
 		}
 
@@ -289,11 +289,11 @@ namespace UsefullCompanions
 			// Clan-wide cap first; a full clan recruits nothing, whatever roles are open.
 			if (clan.Companions.Count >= clan.CompanionLimit) return true;
 			//判断职能是否已满
-			int roleM = Convert.ToInt32(party.Scout != null) + Convert.ToInt32(party.Surgeon != null)
+			int roleCount = Convert.ToInt32(party.Scout != null) + Convert.ToInt32(party.Surgeon != null)
 				 + Convert.ToInt32(party.Engineer != null) + Convert.ToInt32(party.Quartermaster != null);
-			if (roleM >= 4) return true;
+			if (roleCount >= 4) return true;
 			//指挥官较多时，每队最多两个职能
-			if (clan.CommanderHeroes.Count * 2 > clan.CompanionLimit && roleM >= 2) return true;
+			if (clan.CommanderHeroes.Count * 2 > clan.CompanionLimit && roleCount >= 2) return true;
 			return false;
 		}
 		//规划AI应该怎样装备
@@ -305,7 +305,7 @@ namespace UsefullCompanions
 			HeroDeveloper hd = h.HeroDeveloper;
 			// Each score is -10 + 30 × focus + 10 × governing attribute. Focus 2 with Vigor 5
 			// gives -10 + 60 + 50 = 100.
-			Dictionary<SkillObject, int> uCQueue = new Dictionary<SkillObject, int>
+			Dictionary<SkillObject, int> skillScores = new Dictionary<SkillObject, int>
 		{
 			{
 				DefaultSkills.Athletics,
@@ -344,53 +344,53 @@ namespace UsefullCompanions
 			{
 				// From level 10 down, the hero goes on foot when Athletics scores above 150. They
 				// also go on foot when the Riding score is under 30 and Riding skill is under 10.
-				if (uCQueue[DefaultSkills.Athletics] > 150 || uCQueue[DefaultSkills.Riding] < 30 && h.GetSkillValue(DefaultSkills.Riding) < 10) uhp.mounted = false;
+				if (skillScores[DefaultSkills.Athletics] > 150 || skillScores[DefaultSkills.Riding] < 30 && h.GetSkillValue(DefaultSkills.Riding) < 10) uhp.mounted = false;
 				else uhp.mounted = true;
 			}
 			else
 			{
 				// Above level 10, all three conditions must hold before the hero goes on foot, so
 				// mounted is the usual result.
-				if (uCQueue[DefaultSkills.Riding] < 60 && h.GetSkillValue(DefaultSkills.Riding) < 50 && uCQueue[DefaultSkills.Athletics] > 160) uhp.mounted = false;
+				if (skillScores[DefaultSkills.Riding] < 60 && h.GetSkillValue(DefaultSkills.Riding) < 50 && skillScores[DefaultSkills.Athletics] > 160) uhp.mounted = false;
 				else uhp.mounted = true;
 			}
 			//按武器类型分配武器
-			bool A1 = false, A2 = false, P = false, B = false, C = false, T = false;
+			bool oneHanded = false, twoHanded = false, polearm = false, bow = false, crossbow = false, thrown = false;
 			// The comparisons use >=, so equal scores can set several flags at once. In the ranged
 			// checks below, bow wins over crossbow and crossbow over thrown.
-			if (uCQueue[DefaultSkills.OneHanded] >= uCQueue[DefaultSkills.TwoHanded] && uCQueue[DefaultSkills.OneHanded] >= uCQueue[DefaultSkills.Polearm]) A1 = true;
-			if (uCQueue[DefaultSkills.TwoHanded] >= uCQueue[DefaultSkills.OneHanded] && uCQueue[DefaultSkills.TwoHanded] >= uCQueue[DefaultSkills.Polearm]) A2 = true;
-			if (uCQueue[DefaultSkills.Polearm] >= uCQueue[DefaultSkills.OneHanded] && uCQueue[DefaultSkills.Polearm] >= uCQueue[DefaultSkills.TwoHanded]) P = true;
-			if (uCQueue[DefaultSkills.Bow] >= uCQueue[DefaultSkills.Crossbow] && uCQueue[DefaultSkills.Bow] >= uCQueue[DefaultSkills.Throwing]) B = true;
-			if (uCQueue[DefaultSkills.Crossbow] >= uCQueue[DefaultSkills.Bow] && uCQueue[DefaultSkills.Crossbow] >= uCQueue[DefaultSkills.Throwing]) C = true;
-			if (uCQueue[DefaultSkills.Throwing] >= uCQueue[DefaultSkills.Bow] && uCQueue[DefaultSkills.Throwing] >= uCQueue[DefaultSkills.Crossbow]) T = true;
+			if (skillScores[DefaultSkills.OneHanded] >= skillScores[DefaultSkills.TwoHanded] && skillScores[DefaultSkills.OneHanded] >= skillScores[DefaultSkills.Polearm]) oneHanded = true;
+			if (skillScores[DefaultSkills.TwoHanded] >= skillScores[DefaultSkills.OneHanded] && skillScores[DefaultSkills.TwoHanded] >= skillScores[DefaultSkills.Polearm]) twoHanded = true;
+			if (skillScores[DefaultSkills.Polearm] >= skillScores[DefaultSkills.OneHanded] && skillScores[DefaultSkills.Polearm] >= skillScores[DefaultSkills.TwoHanded]) polearm = true;
+			if (skillScores[DefaultSkills.Bow] >= skillScores[DefaultSkills.Crossbow] && skillScores[DefaultSkills.Bow] >= skillScores[DefaultSkills.Throwing]) bow = true;
+			if (skillScores[DefaultSkills.Crossbow] >= skillScores[DefaultSkills.Bow] && skillScores[DefaultSkills.Crossbow] >= skillScores[DefaultSkills.Throwing]) crossbow = true;
+			if (skillScores[DefaultSkills.Throwing] >= skillScores[DefaultSkills.Bow] && skillScores[DefaultSkills.Throwing] >= skillScores[DefaultSkills.Crossbow]) thrown = true;
 			//按武器组合分配装备
-			if (A1 && P && T)
+			if (oneHanded && polearm && thrown)
 			{
-				uhp.weap[0] = ItemObject.ItemTypeEnum.OneHandedWeapon;//A1
-				uhp.weap[1] = ItemObject.ItemTypeEnum.Shield;//Shield
-				uhp.weap[2] = ItemObject.ItemTypeEnum.Polearm;//P
-				uhp.weap[3] = ItemObject.ItemTypeEnum.Thrown;//T
+				uhp.weap[0] = ItemObject.ItemTypeEnum.OneHandedWeapon;
+				uhp.weap[1] = ItemObject.ItemTypeEnum.Shield;
+				uhp.weap[2] = ItemObject.ItemTypeEnum.Polearm;
+				uhp.weap[3] = ItemObject.ItemTypeEnum.Thrown;
 				uhp.armorClass = 2;
 			}
 			else
 			{
-				if (B) { uhp.weap[0] = ItemObject.ItemTypeEnum.Bow; uhp.weap[1] = ItemObject.ItemTypeEnum.Arrows; }
-				else if (C) { uhp.weap[0] = ItemObject.ItemTypeEnum.Crossbow; uhp.weap[1] = ItemObject.ItemTypeEnum.Bolts; }
-				else if (T) { uhp.weap[0] = ItemObject.ItemTypeEnum.Thrown; uhp.weap[1] = ItemObject.ItemTypeEnum.Thrown; }
+				if (bow) { uhp.weap[0] = ItemObject.ItemTypeEnum.Bow; uhp.weap[1] = ItemObject.ItemTypeEnum.Arrows; }
+				else if (crossbow) { uhp.weap[0] = ItemObject.ItemTypeEnum.Crossbow; uhp.weap[1] = ItemObject.ItemTypeEnum.Bolts; }
+				else if (thrown) { uhp.weap[0] = ItemObject.ItemTypeEnum.Thrown; uhp.weap[1] = ItemObject.ItemTypeEnum.Thrown; }
 				// weap[0..1] hold the ranged pair and weap[2..3] the melee pair. armorClass goes 1
 				// for polearm with shield, 2 for one-handed, 3 for two-handed.
-				if (P && A2) { uhp.weap[2] = ItemObject.ItemTypeEnum.TwoHandedWeapon; uhp.weap[3] = ItemObject.ItemTypeEnum.Polearm; uhp.armorClass = 3; }
-				else if (P) { uhp.weap[2] = ItemObject.ItemTypeEnum.Polearm; uhp.weap[3] = ItemObject.ItemTypeEnum.Shield; uhp.armorClass = 1; }
-				else if (A1) { uhp.weap[2] = ItemObject.ItemTypeEnum.OneHandedWeapon; uhp.weap[3] = ItemObject.ItemTypeEnum.Shield; uhp.armorClass = 2; }
+				if (polearm && twoHanded) { uhp.weap[2] = ItemObject.ItemTypeEnum.TwoHandedWeapon; uhp.weap[3] = ItemObject.ItemTypeEnum.Polearm; uhp.armorClass = 3; }
+				else if (polearm) { uhp.weap[2] = ItemObject.ItemTypeEnum.Polearm; uhp.weap[3] = ItemObject.ItemTypeEnum.Shield; uhp.armorClass = 1; }
+				else if (oneHanded) { uhp.weap[2] = ItemObject.ItemTypeEnum.OneHandedWeapon; uhp.weap[3] = ItemObject.ItemTypeEnum.Shield; uhp.armorClass = 2; }
 				else
 				{
 					// weap[3] stays at its previous value when no ranged flag is set.
 					uhp.weap[2] = ItemObject.ItemTypeEnum.TwoHandedWeapon;
 					uhp.armorClass = 3;
-					if (B) uhp.weap[3] = ItemObject.ItemTypeEnum.Arrows;
-					else if (C) uhp.weap[3] = ItemObject.ItemTypeEnum.Bolts;
-					else if (T) uhp.weap[3] = ItemObject.ItemTypeEnum.Thrown;
+					if (bow) uhp.weap[3] = ItemObject.ItemTypeEnum.Arrows;
+					else if (crossbow) uhp.weap[3] = ItemObject.ItemTypeEnum.Bolts;
+					else if (thrown) uhp.weap[3] = ItemObject.ItemTypeEnum.Thrown;
 				}
 			}
 			//增加装甲要求

@@ -45,16 +45,16 @@ namespace UsefullCompanions.Core
             if (party.Party.NumberOfRegularMembers < party.Party.PartySizeLimit - 1)
             {
                 if (mercList.Count == 0) MercListInit();
-                int mergcount = 1;
-                if (party.Party.NumberOfRegularMembers < party.Party.PartySizeLimit / 2) mergcount = 5;
+                int mercCount = 1;
+                if (party.Party.NumberOfRegularMembers < party.Party.PartySizeLimit / 2) mercCount = 5;
                 CharacterObject mercenary = GetMercenary(settlement.Culture, party.LeaderHero.GetSkillValue(DefaultSkills.Leadership));
                 if (mercenary == null) return;
-                party.AddElementToMemberRoster(mercenary, mergcount);
-                party.LeaderHero.AddSkillXp(DefaultSkills.Leadership, (mercenary.Tier * 2 * mergcount));
-                party.LeaderHero.AddSkillXp(DefaultSkills.Tactics, (mercenary.Tier * 2 * mergcount));
-                int recrutCost = Campaign.Current.Models.PartyWageModel.GetTroopRecruitmentCost(mercenary, party.LeaderHero, false);
+                party.AddElementToMemberRoster(mercenary, mercCount);
+                party.LeaderHero.AddSkillXp(DefaultSkills.Leadership, (mercenary.Tier * 2 * mercCount));
+                party.LeaderHero.AddSkillXp(DefaultSkills.Tactics, (mercenary.Tier * 2 * mercCount));
+                int recruitCost = Campaign.Current.Models.PartyWageModel.GetTroopRecruitmentCost(mercenary, party.LeaderHero, false);
                 // Cost comes from the caravan's own trade gold, not the owner's.
-                party.PartyTradeGold -= recrutCost * mergcount;
+                party.PartyTradeGold -= recruitCost * mercCount;
             }
         }
 
@@ -78,9 +78,9 @@ namespace UsefullCompanions.Core
                 if (!characterObject.IsRegular) continue; //bandits and troops
 
                 // Stacks already holding enough conformity to recruit all members are skipped.
-                int prisonerXP = captives.GetElementNumber(trueIndex) * characterObject.ConformityNeededToRecruitPrisoner;
+                int conformityNeeded = captives.GetElementNumber(trueIndex) * characterObject.ConformityNeededToRecruitPrisoner;
 
-                if (captives.GetElementXp(trueIndex) < prisonerXP)
+                if (captives.GetElementXp(trueIndex) < conformityNeeded)
                 {
                     captives.AddXpToTroopAtIndex(conformPerXP, trueIndex);
                     party.EffectiveQuartermaster.AddSkillXp(DefaultSkills.Charm, (characterObject.Tier * 3 + 5));

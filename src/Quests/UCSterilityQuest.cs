@@ -22,7 +22,7 @@ namespace UsefullCompanions.Quests
         {
         }
 
-        private void OnHeroesMarried(Hero h1, Hero h2, bool bo)
+        private void OnHeroesMarried(Hero h1, Hero h2, bool showNotification)
         {
             // Only marriages with at least one infertile spouse continue past this check.
             if (h1.IsFertile && h2.IsFertile) return;
@@ -33,9 +33,9 @@ namespace UsefullCompanions.Quests
         }
 
 
-        public class MyCampainQuestBehaviorTypeDefiner : SaveableCampaignBehaviorTypeDefiner
+        public class UCSterilityQuestTypeDefiner : SaveableCampaignBehaviorTypeDefiner
         {
-            public MyCampainQuestBehaviorTypeDefiner() : base(-2000556420)
+            public UCSterilityQuestTypeDefiner() : base(-2000556420)
             {
             }
 

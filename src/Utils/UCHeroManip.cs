@@ -29,7 +29,7 @@ namespace UsefullCompanions.Utils
          * Create new wanderer, based on the given template.
          * Used to replenish amount of spawnable companions and make some starting settlements more alive.
          */
-        public static Hero UCCreateNewWanderer(Settlement tspawn, CharacterObject template = null)
+        public static Hero UCCreateNewWanderer(Settlement spawnSettlement, CharacterObject template = null)
         {
             int age;
             // Templates younger than coming of age plus 5 get a random age between that mark and
@@ -39,18 +39,18 @@ namespace UsefullCompanions.Utils
             else
                 age = (int)(template.Age + MBRandom.RandomInt(10));
 
-            Hero item = HeroCreator.CreateSpecialHero(template, tspawn, null, null, age);
+            Hero wanderer = HeroCreator.CreateSpecialHero(template, spawnSettlement, null, null, age);
 
             // Skills come from the template's traits, so the trait filter in UCWanderers shapes
             // the skills new wanderers get.
-            Campaign.Current.GetCampaignBehavior<IHeroCreationCampaignBehavior>().DeriveSkillsFromTraits(item, template);
+            Campaign.Current.GetCampaignBehavior<IHeroCreationCampaignBehavior>().DeriveSkillsFromTraits(wanderer, template);
 
-            AdjustEquipmentImp(item.BattleEquipment);
-            AdjustEquipmentImp(item.CivilianEquipment);
+            AdjustEquipmentImp(wanderer.BattleEquipment);
+            AdjustEquipmentImp(wanderer.CivilianEquipment);
 
-            item.ChangeState(Hero.CharacterStates.Active);
+            wanderer.ChangeState(Hero.CharacterStates.Active);
 
-            return item;
+            return wanderer;
         }
 
         private static void AdjustEquipmentImp(Equipment equipment)

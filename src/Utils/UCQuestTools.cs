@@ -19,10 +19,10 @@ namespace UsefullCompanions.Utils
 
                 // The nested type name contains a '+'; the text after it is compared. With no '+',
                 // IndexOf returns -1 and the whole name is used.
-                string test = quest.GetType().ToString();
-                test = test.Substring(test.IndexOf("+") + 1);
+                string questName = quest.GetType().ToString();
+                questName = questName.Substring(questName.IndexOf("+") + 1);
 
-                if (test == questType)
+                if (questName == questType)
                     return true;
             }
 
